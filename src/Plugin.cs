@@ -7,14 +7,12 @@ using Darkness.Option;
 using RWCustom;
 using Darkness.Hooks;
 using System.Runtime.CompilerServices;
-using Music;
 using Menu;
 using Darkness.Objects;
 using Darkness.Dream;
 using Nutils.hook;
 using UnityEngine;
 using System.Text.RegularExpressions;
-using Smoke;
 
 namespace Darkness
 {
@@ -36,6 +34,7 @@ namespace Darkness
 			SceneHook.AddScene(Darkness_Outro_End, BuildDarknessScene);
 			DreamSessionHook.RegisterDream(new DarknessDream());
 			On.RainWorld.Update += this.RainWorld_Update;
+			new Hook(typeof(Debug).GetMethod("Log", new[] { typeof(object) }), typeof(Plugin).GetMethod("Debug_Log", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static));
 			On.WorldLoader.NextActivity += this.WorldLoader_NextActivity;
 			options = new DarknessOptions();
 		}
