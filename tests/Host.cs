@@ -1,0 +1,74 @@
+// The host's part for the tests: one started game (the two mended mods, then Darkness), rooms, palettes and frames.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using RWCustom;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Host
+{
+    public static readonly StringWriter Log = new();
+    public static readonly RainWorld Rw = Start();
+
+    private static RainWorld Start()
+    {
+        Console.SetOut(Log);
+        string root = AppContext.BaseDirectory;
+        while (!Directory.Exists(Path.Combine(root, "mod", "assets"))) root = Path.GetDirectoryName(root);
+        var rw = new RainWorld(
+            new ModManager.Mod { id = "emeralds_features", assembly = typeof(EmeraldsTweaksRemix.WorldTweaks).Assembly },
+            new ModManager.Mod { id = "unshackledcoop", assembly = typeof(UnshackledCoop.UnshackledCoop).Assembly },
+            new ModManager.Mod { id = "darkness", version = "1.1.0", path = Path.Combine(root, "mod"), assembly = Assembly.LoadFrom(Path.Combine(AppContext.BaseDirectory, "Darkness.dll")) });
+        rw.palettes[0] = Palette(0.6f);
+        rw.palettes[10] = Palette(0.02f);
+        return rw;
+    }
+
+    /// <summary>Each row y of a palette is shade + y / 100.</summary>
+    public static Texture2D Palette(float shade)
+    {
+        var texture = new Texture2D(32, 16);
+        for (int x = 0; x < 32; x++)
+            for (int y = 0; y < 16; y++) texture.SetPixel(x, y, new Color(shade + y / 100f, shade, shade));
+        return texture;
+    }
+
+    public static AbstractRoom Room(string name, params IntVector2[] shortcuts) => new(name, shortcuts, new RoomSettings());
+
+    /// <summary>A new story of the character in a world of the given rooms, with a player in the first at (5, 5).</summary>
+    public static RainWorldGame Story(SlugcatStats.Name character, Func<AbstractRoom[]> rooms = null, string[] worldData = null)
+    {
+        Rw.worldRooms = rooms ?? (() => new[] { Room("A", new IntVector2(1, 1)), Room("B") });
+        Rw.worldData = worldData ?? new[] { "A : B" };
+        var game = new RainWorldGame(Rw.processManager, character);
+        game.SpawnPlayer(game.world.abstractRooms[0].name, new IntVector2(5, 5));
+        return game;
+    }
+
+    public static Player Player(this RainWorldGame game, int i = 0) => game.Players[i].realizedCreature as Player;
+
+    public static AbstractCreature Creature(this RainWorldGame game, CreatureTemplate.Type type, int room, int x, int y)
+    {
+        var c = new AbstractCreature(game.world, StaticWorld.GetCreatureTemplate(type), null, new WorldCoordinate(room, x, y, -1), game.GetNewID());
+        game.world.GetAbstractRoom(room).AddEntity(c);
+        c.RealizeInRoom();
+        return c;
+    }
+
+    public static void Frames(int n)
+    {
+        for (int i = 0; i < n; i++) Rw.Update();
+    }
+
+    /// <summary>What was written since the last call.</summary>
+    public static string TakeLog()
+    {
+        string s = Log.ToString();
+        Log.GetStringBuilder().Clear();
+        return s;
+    }
+}
