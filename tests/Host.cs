@@ -14,6 +14,9 @@ public static class Host
     public static readonly StringWriter Log = new();
     public static readonly RainWorld Rw = Start();
 
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void StartFirst() => _ = Rw;
+
     private static RainWorld Start()
     {
         Console.SetOut(Log);

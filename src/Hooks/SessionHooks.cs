@@ -401,9 +401,9 @@ namespace Darkness.Hooks
 
                 if (!noiseLightTables.TryGetValue(noise.sourceObject, out var noiseLight))
                 {
-                    // Creating a light needs strength 140, but an existing one is refreshed by
-                    // anything from 80.
-                    if (noise.strength >= 140)
+                    // Creating a light needs strength 140, or -1 for a creature in a room the camera
+                    // enters, but an existing one is refreshed by anything from 80.
+                    if (noise.strength >= 140 || noise.strength == -1)
                     {
                         noiseLight = new NoiseLight(room, noise);
                         noiseLightTables.Add(noise.sourceObject, noiseLight);
