@@ -22,10 +22,19 @@ public static class Host
         Console.SetOut(Log);
         string root = AppContext.BaseDirectory;
         while (!Directory.Exists(Path.Combine(root, "mod", "assets"))) root = Path.GetDirectoryName(root);
+        // The mod's folder, with the file that turns on the dev spear key.
+        string mod = Path.Combine(Path.GetTempPath(), "darkness-mod");
+        foreach (var f in Directory.GetFiles(Path.Combine(root, "mod"), "*", SearchOption.AllDirectories))
+        {
+            string to = Path.Combine(mod, Path.GetRelativePath(Path.Combine(root, "mod"), f));
+            Directory.CreateDirectory(Path.GetDirectoryName(to));
+            File.Copy(f, to, true);
+        }
+        File.WriteAllText(Path.Combine(mod, "chantingpity.dev"), "");
         var rw = new RainWorld(
             new ModManager.Mod { id = "emeralds_features", assembly = typeof(EmeraldsTweaksRemix.WorldTweaks).Assembly },
             new ModManager.Mod { id = "unshackledcoop", assembly = typeof(UnshackledCoop.UnshackledCoop).Assembly },
-            new ModManager.Mod { id = "darkness", version = "1.1.0", path = Path.Combine(root, "mod"), assembly = Assembly.LoadFrom(Path.Combine(AppContext.BaseDirectory, "Darkness.dll")) });
+            new ModManager.Mod { id = "darkness", version = "1.1.0", path = mod, assembly = Assembly.LoadFrom(Path.Combine(AppContext.BaseDirectory, "Darkness.dll")) });
         rw.palettes[0] = Palette(0.6f);
         rw.palettes[10] = Palette(0.02f);
         return rw;

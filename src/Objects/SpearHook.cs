@@ -120,6 +120,8 @@ internal static class SpearHook
                 }
                 return apo;
             });
+            // Stores the object back into local 5, so the stack holds what the needle store needs.
+            c.Emit(OpCodes.Stloc_S, (byte)5);
         }
         catch(Exception e)
         {
