@@ -78,7 +78,7 @@ namespace Darkness.Hooks
                     craftLock = true;
                 }
             }
-            else
+            else if (!craftLock || !Plugin.options.craftingKey[player.playerState.playerNumber].Value.GetKey() || !PlayerHooks.CanBeCrafted(player))
             {
                 craftCounter = 0;
                 craftLock = false;
