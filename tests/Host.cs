@@ -12,6 +12,7 @@ using Xunit;
 public static class Host
 {
     public static readonly StringWriter Log = new();
+    public static string StartLog;
     public static readonly RainWorld Rw = Start();
 
     [System.Runtime.CompilerServices.ModuleInitializer]
@@ -37,6 +38,8 @@ public static class Host
             new ModManager.Mod { id = "darkness", version = "1.1.0", path = mod, assembly = Assembly.LoadFrom(Path.Combine(AppContext.BaseDirectory, "Darkness.dll")) });
         rw.palettes[0] = Palette(0.6f);
         rw.palettes[10] = Palette(0.02f);
+        rw.Update();
+        StartLog = TakeLog();
         return rw;
     }
 

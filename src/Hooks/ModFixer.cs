@@ -81,6 +81,7 @@ namespace Darkness.Hooks
             {
                 if (mod.id == "nutils" && !mod.version.StartsWith("1.1"))
                 {
+                    errorText = "Darkness needs Nutils 1.1";
                     break;
                 }
             }
