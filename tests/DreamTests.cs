@@ -74,8 +74,11 @@ public class DreamTests
         var lizard = (Lizard)room.creatures.Single(c => c.creatureTemplate.type == CreatureTemplate.Type.BlackLizard).realizedCreature;
         Assert.Equal(scav, lizard.AI.preyTracker.prey.Single().critRep.representedCreature);
 
+        var beam = new LightBeam();
+        room.realizedRoom.AddObject(beam);
         lizard.mainBodyChunk.pos = scav.realizedCreature.mainBodyChunk.pos + new Vector2(150f, 0f);
         Host.Frames(1);
+        Assert.True(dream.cameras[0].spriteLeasers.Single(l => l.drawableObject == beam).sprites[0].isVisible);
         var bomb = room.realizedRoom.updateList.OfType<FlareBomb>().Single();
         Assert.Equal((Weapon.Mode.Thrown, scav.realizedCreature), (bomb.mode, bomb.thrownBy));
         Assert.Equal(300, Player(dream, "darkness").stun);

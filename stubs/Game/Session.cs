@@ -155,5 +155,14 @@ public class RainWorldGame : MainLoopProcess
         GetStorySession.saveState.cycleNumber++;
     }
 
+    /// <summary>The story reaches the game's ending: the outro registered for its character plays, else the game's own.</summary>
+    public void GoToEnding()
+    {
+        var outro = Nutils.hook.SceneHook.outros.FirstOrDefault(o => o.character == StoryCharacter.value);
+        var show = new Menu.SlideShow(manager, outro.id ?? new Menu.SlideShow.SlideShowID("RegularOutro")) { song = outro.song };
+        outro.build?.Invoke(show);
+        manager.currentMainLoop = show;
+    }
+
     public void ExitGame(bool asDeath, bool asQuit) => manager.currentMainLoop = storyGame;
 }
