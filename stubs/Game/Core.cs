@@ -99,7 +99,7 @@ public class ProcessManager
     public class ProcessID : ExtEnum<ProcessID>
     {
         public ProcessID(string value, bool requestLoad = false) : base(value, requestLoad) { }
-        public static readonly ProcessID Game = new("Game"), SlideShow = new("SlideShow"), Credits = new("Credits");
+        public static readonly ProcessID Credits = new("Credits");
     }
 
     public RainWorld rainWorld;

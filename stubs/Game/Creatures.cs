@@ -220,14 +220,10 @@ public class Player : Creature
     public struct InputPackage
     {
         public int x, y;
-        public bool jmp, thrw, pckp;
         public InputPackage(bool gamePad, Options.ControlSetup.Preset controllerType, int x, int y, bool jmp, bool thrw, bool pckp, bool mp, bool crouchToggle)
         {
             this.x = x;
             this.y = y;
-            this.jmp = jmp;
-            this.thrw = thrw;
-            this.pckp = pckp;
         }
     }
 

@@ -44,7 +44,6 @@ namespace Menu
         public string folderName, fileName;
         public Vector2 pos;
         public CrossfadeType crossfadeMethod;
-        public Texture2D texture;
 
         /// <summary>Loads its image file from the active mods' folders; a missing file fails.</summary>
         public MenuIllustration(Menu menu, MenuObject owner, string folderName, string fileName, Vector2 pos, bool crispPixels, bool anchorCenter) : base(menu, owner)
@@ -54,7 +53,6 @@ namespace Menu
             this.pos = pos;
             string path = AssetManager.ResolveFilePath(folderName + "/" + fileName + ".png");
             if (!System.IO.File.Exists(path)) throw new System.IO.FileNotFoundException("No illustration " + path);
-            texture = new Texture2D(1, 1);
         }
     }
 

@@ -255,7 +255,6 @@ public class FlareBomb : Weapon
     public FlareBomb(AbstractPhysicalObject abstractPhysicalObject, World world) : base(abstractPhysicalObject) => spriteCount = 3;
     public float LightIntensity => burning > 0f ? 1f : 0f;
 
-    public void StartBurn() => burning = 0.01f;
     public override void DrawSprites(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, float timeStacker, Vector2 camPos) => base.DrawSprites(sLeaser, rCam, timeStacker, camPos);
 
     public override void Update(bool eu)
