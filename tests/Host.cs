@@ -9,6 +9,13 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
+/// <summary>Another mod, loaded before Darkness, whose init fails.</summary>
+[BepInEx.BepInPlugin("failing", "Failing", "1.0.0")]
+public class FailingMod : BepInEx.BaseUnityPlugin
+{
+    private void OnEnable() => On.RainWorld.OnModsInit += (orig, self) => throw new InvalidOperationException("failing init");
+}
+
 public static class Host
 {
     public static readonly StringWriter Log = new();
@@ -35,6 +42,7 @@ public static class Host
         var rw = new RainWorld(
             new ModManager.Mod { id = "emeralds_features", assembly = typeof(EmeraldsTweaksRemix.WorldTweaks).Assembly },
             new ModManager.Mod { id = "unshackledcoop", assembly = typeof(UnshackledCoop.UnshackledCoop).Assembly },
+            new ModManager.Mod { id = "failing", assembly = typeof(FailingMod).Assembly },
             new ModManager.Mod { id = "darkness", version = "1.1.0", path = mod, assembly = Assembly.LoadFrom(Path.Combine(AppContext.BaseDirectory, "Darkness.dll")) });
         rw.palettes[0] = Palette(0.6f);
         rw.palettes[10] = Palette(0.02f);

@@ -17,6 +17,14 @@ public class StartTests
     }
 
     [Fact]
+    public void AnotherModsFailingInitIsLoggedAndDarknessStillInits()
+    {
+        int failed = Host.StartLog.IndexOf("Other mod init failed");
+        Assert.True(failed >= 0 && Host.StartLog.IndexOf("failing init", failed) > failed);
+        Assert.True(Host.StartLog.IndexOf("[Darkness] Darkness mod inited!") > failed);
+    }
+
+    [Fact]
     public void DebugLogIsQueuedUntilTheNextGameUpdate()
     {
         Host.Frames(1);
