@@ -26,9 +26,8 @@ public class SocialMemory
 {
     public class Relationship
     {
-        public EntityID subjectID;
         public float like, fear, know;
-        public Relationship(EntityID subjectID) => this.subjectID = subjectID;
+        public Relationship(EntityID subjectID) { }
     }
 
     public List<Relationship> relationShips = new();
@@ -56,13 +55,12 @@ public class PlayerState : CreatureState
 {
     public int playerNumber, foodInStomach;
     public SlugcatStats.Name slugcatCharacter;
-    public bool isGhost, isPup;
+    public bool isPup;
 
     public PlayerState(AbstractCreature crit, int playerNumber, SlugcatStats.Name slugcatCharacter, bool isGhost) : base(crit)
     {
         this.playerNumber = playerNumber;
         this.slugcatCharacter = slugcatCharacter;
-        this.isGhost = isGhost;
     }
 }
 

@@ -288,13 +288,11 @@ public class LightSource : Drawn
     public Color color;
     public float? setRad, setAlpha;
     public Vector2? setPos;
-    public UpdatableAndDeletable tiedToObject;
 
     public LightSource(Vector2 initPos, bool environmentalLight, Color color, UpdatableAndDeletable tiedToObject)
     {
         pos = initPos;
         this.color = color;
-        this.tiedToObject = tiedToObject;
     }
 
     public override void Update(bool eu)
@@ -324,9 +322,8 @@ public class DataPearl : PhysicalObject
             public static readonly DataPearlType Misc = new("Misc");
         }
 
-        public DataPearlType dataPearlType;
         public AbstractDataPearl(World world, AbstractObjectType type, PhysicalObject realizedObject, WorldCoordinate pos, EntityID ID, int originRoom, int placedObjectIndex, object consumableData, DataPearlType dataPearlType)
-            : base(world, type, realizedObject, pos, ID, originRoom, placedObjectIndex, consumableData) => this.dataPearlType = dataPearlType;
+            : base(world, type, realizedObject, pos, ID, originRoom, placedObjectIndex, consumableData) { }
     }
 
     public DataPearl(AbstractPhysicalObject abstractPhysicalObject, World world) : base(abstractPhysicalObject) { }
