@@ -198,9 +198,8 @@ namespace Darkness
 					lastLayer = null;
 				}
 				// Remember the layer that was on top before the noise-grid shader takes over, so
-				// it can be restored later. The check against the stored layer keeps it from being
-				// overwritten by the same layer.
-				if(shader == Custom.rainWorld.Shaders["DarknessNoiseGridBase"] && lastLayer != self._topLayer && self._topLayer != null)
+				// it can be restored later. The noise-grid layer itself is never the one to restore.
+				if(shader == Custom.rainWorld.Shaders["DarknessNoiseGridBase"] && self._topLayer?._shader != Custom.rainWorld.Shaders["DarknessNoiseGridBase"] && self._topLayer != null)
 					lastLayer = self._topLayer;
 			}
 			orig.Invoke(self, out renderLayer, out firstFacetIndex, facetType, atlas, shader, numberOfFacetsNeeded);

@@ -6,6 +6,17 @@ using Xunit;
 
 public class DarkViewTests
 {
+    private static readonly Color[] meshColors = { Color.red, new(0f, 1f, 0f), new(0f, 0f, 1f) };
+
+    private class Mesh : CosmeticSprite
+    {
+        public override void InitiateSprites(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam)
+        {
+            sLeaser.sprites = new FSprite[] { new TriangleMesh("Futile_White", 3, true) { verticeColors = (Color[])meshColors.Clone() } };
+            AddToContainer(sLeaser, rCam, null);
+        }
+    }
+
     private static AbstractRoom RoofRoom() => new("A", new IntVector2[0], new RoomSettings { effects = { new RoomSettings.RoomEffect { type = RoomSettings.RoomEffect.Type.RoofTopView } } });
 
     [Fact]
@@ -45,6 +56,8 @@ public class DarkViewTests
         var beam = new LightBeam();
         room.AddObject(light);
         room.AddObject(beam);
+        var mesh = new Mesh();
+        room.AddObject(mesh);
         Host.Frames(2);
         FSprite[] Sprites(object o) => game.cameras[0].spriteLeasers.Single(l => l.drawableObject == o).sprites;
         Assert.Equal((0f, 0f, new Color(0.5f, 0.1f, 0f)), (lantern.lightSource.rad, light.rad, lantern.lightSource.color));
@@ -56,5 +69,6 @@ public class DarkViewTests
         Host.Frames(1);
         Assert.True(Sprites(beam)[0].isVisible);
         Assert.Equal(Color.white, Sprites(spear)[0].color);
+        Assert.Equal(meshColors, ((TriangleMesh)Sprites(mesh)[0]).verticeColors);
     }
 }

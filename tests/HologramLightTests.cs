@@ -29,6 +29,12 @@ public class HologramLightTests
         Assert.True(light.Muti < 0.5f);
 
         var roomB = game.world.GetAbstractRoom("B").RealizeRoom(game.world, game);
+        var second = game.SpawnPlayer("A", new IntVector2(8, 5)).realizedCreature as Player;
+        Host.Frames(1);
+        var secondLight = player.room.updateList.OfType<HologramLight>().Single(l => l != light);
+        second.SpitOutOfShortCut(new IntVector2(3, 3), roomB, true);
+        Host.Frames(1);
+        Assert.DoesNotContain(game.cameras[0].spriteLeasers, l => l.drawableObject == secondLight);
         player.SpitOutOfShortCut(new IntVector2(3, 3), roomB, true);
         Host.Frames(1);
         Assert.Same(roomB, light.room);

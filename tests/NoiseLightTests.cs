@@ -53,6 +53,12 @@ public class NoiseLightTests
         Assert.Null(LightOf(b));
         a.room.PlaySound(new SoundID("Hit"), b.firstChunk.pos + new Vector2(30f, 0f), 2f, 1f);
         Assert.NotNull(LightOf(b));
+        var spear = new AbstractSpear(game.world, null, new WorldCoordinate(0, 50, 5, -1), game.GetNewID(), false);
+        game.world.GetAbstractRoom(0).AddEntity(spear);
+        spear.RealizeInRoom();
+        var d = game.Creature(CreatureTemplate.Type.Fly, 0, 51, 5).realizedCreature;
+        a.room.PlaySound(new SoundID("Hit"), spear.realizedObject.firstChunk.pos - new Vector2(5f, 0f), 2f, 1f);
+        Assert.Equal((false, true), (LightOf(spear.realizedObject) != null, LightOf(d) != null));
 
         var c = game.Creature(CreatureTemplate.Type.Fly, 0, 30, 5).realizedCreature;
         c.mainBodyChunk.mass = 2f;

@@ -17,6 +17,7 @@ public class RenderTests
         var layers = Futile.renderer.Render(new[] { plain, noise, new FSprite("Futile_White") });
         Assert.Equal(2, layers.Count);
         Assert.Equal(2, layers[0].facetCount);
+        Assert.Equal(2, Futile.renderer.Render(new[] { plain, noise, noise, plain }).Count);
     }
 
     [Fact]

@@ -198,11 +198,7 @@ namespace Darkness.Hooks
                                 }
                             }
                         }
-
-                        // Not chained with else after the TriangleMesh branch, so a TriangleMesh
-                        // also reaches the plain-colour branch below and gets its sprite colour
-                        // saved under key 0.
-                        if (sprite is CustomFSprite customSprite)
+                        else if (sprite is CustomFSprite customSprite)
                         {
                             for (int j = 0; j < customSprite.verticeColors.Length; j++)
                             {
@@ -248,8 +244,7 @@ namespace Darkness.Hooks
                                 if (allColors[i].ContainsKey(j)) mesh.verticeColors[j] = allColors[i][j];
                             }
                         }
-
-                        if (sprite is CustomFSprite customSprite)
+                        else if (sprite is CustomFSprite customSprite)
                         {
                             for (int j = 0; j < customSprite.verticeColors.Length; j++)
                             {

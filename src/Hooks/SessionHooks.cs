@@ -103,12 +103,12 @@ namespace Darkness.Hooks
 
             if (self.abstractRoom?.entities == null) return;
 
-            foreach (var i in self.abstractRoom.entities.Select(i => i as AbstractPhysicalObject))
+            // Creatures are visited first; once one has been found, only closer creatures can
+            // replace it, so creatures win over nearer objects.
+            foreach (var i in self.abstractRoom.entities.Select(i => i as AbstractPhysicalObject).OrderBy(i => i?.realizedObject is not Creature))
             {
 
                 if (i?.realizedObject?.firstChunk == null) continue;
-                // Once a creature has been found, only closer creatures can replace it, so
-                // creatures win over nearer objects.
                 if (sourceC != null && i.realizedObject is not Creature) continue;
 
                 if (Custom.DistLess(pos, i.realizedObject.firstChunk.pos, r))

@@ -46,6 +46,7 @@ public class HologramLight : CosmeticSprite
             slatedForDeletetion = true;
             return;
         }
+        base.DrawSprites(sLeaser, rCam, timeStacker, camPos);
         sLeaser.sprites[0].isVisible = rCam.followAbstractCreature?.realizedCreature is Player followed
             && followed.slugcatStats.name == Plugin.Dark;
         sLeaser.sprites[0].color = Plugin.options.edgeColor.Value;
