@@ -13,7 +13,7 @@ public class DreamTests
         var story = Host.Story(character ?? Plugin.Dark, () => new[]
         {
             Host.Room("A"), Host.Room("CC_A16", new IntVector2(15, 3)), Host.Room("CC_A02"), Host.Room("GW_C11"),
-            Host.Room("SB_D03", new IntVector2(1, 1)), Host.Room("SB_A12")
+            Host.Room("SB_D03", new IntVector2(1, 1)), Host.Room("SB_A12"), Host.Room("SB_I01", new IntVector2(1, 1), new IntVector2(2, 2), new IntVector2(3, 3))
         }, new[] { "A : SB_A12", "SB_A12 : A" });
         story.GetStorySession.saveState.cycleNumber = cycle;
         story.Win(false);
@@ -86,6 +86,18 @@ public class DreamTests
     }
 
     [Fact]
+    public void InDreamFourTheBlackLizardsComeInAndHuntThePup()
+    {
+        var dream = Sleep(20);
+        var room = dream.world.GetAbstractRoom("SB_I01");
+        Host.Frames(1);
+        var lizards = room.creatures.Where(c => c.creatureTemplate.type == CreatureTemplate.Type.BlackLizard).Select(c => (Lizard)c.realizedCreature).ToList();
+        Assert.Equal(3, lizards.Count(l => l?.room == room.realizedRoom));
+        Host.Frames(250);
+        Assert.All(lizards, l => Assert.Same(dream.Players[0], l.AI.preyTracker.prey.Single().critRep.representedCreature));
+    }
+
+    [Fact]
     public void InDreamTwoAScavengerTakingThePearlPaysTheOutpost()
     {
         var dream = Sleep(9);
@@ -95,6 +107,7 @@ public class DreamTests
         Host.Frames(1);
         var pearl = (DataPearl)red.grasps[0].grabbed;
         Assert.NotNull(red.slugOnBack.slugcat);
+        Assert.Equal(5, red.room.updateList.OfType<Scavenger>().Count());
         red.ReleaseGrasp(0);
         var scav = dream.Creature(CreatureTemplate.Type.Scavenger, red.room.abstractRoom.index, 12, 17).realizedCreature;
         scav.Grab(pearl, 0, 0, Creature.Grasp.Shareability.CanNotShare, 1f, true, false);

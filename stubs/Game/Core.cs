@@ -66,6 +66,7 @@ public class RainWorld : MonoBehaviour
     public string[] worldData = new string[0];
     public Dictionary<int, Texture2D> palettes = new();
     public Dictionary<int, Color> effectColors = new();
+    public bool flatIllustrations;
 
     public RainWorld(params ModManager.Mod[] mods)
     {
@@ -90,6 +91,7 @@ public class RainWorld : MonoBehaviour
 public class MainLoopProcess
 {
     public ProcessManager manager;
+    public ProcessManager.ProcessID ID;
     public MainLoopProcess(ProcessManager manager) => this.manager = manager;
     public virtual void RawUpdate(float dt) { }
 }
@@ -107,6 +109,8 @@ public class ProcessManager
     public bool statsAfterCredits;
 
     public ProcessManager(RainWorld rainWorld) => this.rainWorld = rainWorld;
+
+    public void RequestMainProcessSwitch(ProcessID ID) => currentMainLoop = new MainLoopProcess(this) { ID = ID };
 }
 
 namespace RWCustom

@@ -123,8 +123,20 @@ namespace Menu
         public string song;
         public List<Scene> playList = new();
         public ProcessManager.ProcessID processAfterSlideShow;
+        public MenuScene scene;
+        private float time;
+        private int current = -1;
 
         public SlideShow(ProcessManager manager, SlideShowID slideShowID) : base(manager) => this.slideShowID = slideShowID;
+
+        /// <summary>Each playlist scene is built when its time comes; after the last one's fade-out the process after the slideshow takes over.</summary>
+        public override void RawUpdate(float dt)
+        {
+            time += dt;
+            while (current + 1 < playList.Count && time >= playList[current + 1].startAt)
+                scene = new MenuScene(this, null, playList[++current].sceneID, manager.rainWorld.flatIllustrations);
+            if (playList.Count > 0 && time > playList[^1].fadeOutStartAt) manager.RequestMainProcessSwitch(processAfterSlideShow);
+        }
 
         public float ConvertTime(int minutes, int seconds, int pps) => minutes * 60f + seconds + pps / 100f;
     }

@@ -119,7 +119,12 @@ public class RainWorldGame : MainLoopProcess
 
     public void Update()
     {
-        foreach (var room in world.abstractRooms.Select(r => r.realizedRoom).Where(r => r != null)) room.Update();
+        foreach (var room in world.abstractRooms.Select(r => r.realizedRoom).Where(r => r != null))
+        {
+            // The game brings the abstract creatures of the rooms it runs into them.
+            foreach (var c in room.abstractRoom.creatures.Where(c => c.realizedCreature == null).ToList()) c.RealizeInRoom();
+            room.Update();
+        }
         if (session is Nutils.hook.DreamGameSession dream)
         {
             dream.SessionCounter++;

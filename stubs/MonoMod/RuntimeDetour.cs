@@ -36,6 +36,7 @@ namespace MonoMod.RuntimeDetour
         private ILContext il;
         private DynamicMethod body;
         private Func<object[], object> callAgain;
+        private readonly Dictionary<(Type, int), Delegate> origs = new();
 
         private Detours(MethodBase method) => this.method = method;
 
@@ -103,9 +104,10 @@ namespace MonoMod.RuntimeDetour
             return false;
         }
 
-        /// <summary>An orig delegate of the hook's type: it calls the method again, past the hooks up to next.</summary>
+        /// <summary>An orig delegate of the hook's type, made once: it calls the method again, past the hooks up to next.</summary>
         private Delegate MakeOrig(Type type, int next)
         {
+            if (origs.TryGetValue((type, next), out var made)) return made;
             var invoke = type.GetMethod("Invoke");
             var ps = invoke.GetParameters().Select(p => Expression.Parameter(p.ParameterType, p.Name)).ToArray();
             var arr = Expression.Variable(typeof(object[]));
@@ -118,7 +120,7 @@ namespace MonoMod.RuntimeDetour
             for (int i = 0; i < ps.Length; i++)
                 if (ps[i].IsByRef) body.Add(Expression.Assign(ps[i], Expression.Convert(Expression.ArrayIndex(arr, Expression.Constant(i)), ps[i].Type)));
             if (invoke.ReturnType != typeof(void)) body.Add(Expression.Convert(res, invoke.ReturnType));
-            return Expression.Lambda(type, Expression.Block(invoke.ReturnType, new[] { arr, res }, body), ps).Compile();
+            return origs[(type, next)] = Expression.Lambda(type, Expression.Block(invoke.ReturnType, new[] { arr, res }, body), ps).Compile();
         }
 
         private object CallNext(int next, object[] args)
