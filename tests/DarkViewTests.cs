@@ -34,6 +34,12 @@ public class DarkViewTests
         Host.Frames(1);
         Assert.True(cam.levelGraphic.isVisible && cam.backgroundGraphic.isVisible);
 
+        // In arena a Dark player darkens the palette even while another player is not realized.
+        var dark = game.Players[0];
+        game.session = new ArenaGameSession(game) { Players = { new AbstractCreature(game.world, StaticWorld.GetCreatureTemplate(CreatureTemplate.Type.Slugcat), null, new WorldCoordinate(0, 5, 5, -1), game.GetNewID()), dark } };
+        cam.ApplyPalette();
+        Assert.Equal(Host.Rw.palettes[10].GetPixel(3, 12), cam.paletteTexture.GetPixel(3, 4));
+
         Assert.Single(Host.Story(SlugcatStats.Name.White, () => new[] { RoofRoom() }).Player().room.roomSettings.effects);
     }
 

@@ -21,9 +21,9 @@ public class SpearTests
     {
         var game = Host.Story(Plugin.Dark);
         var saved = Spear(game, true);
-        saved.unrecognizedAttributes = new[] { "custom" };
+        saved.unrecognizedAttributes = new[] { "customData" };
         string text = saved.ToString();
-        Assert.EndsWith("<oA>1D<oA>custom", text);
+        Assert.EndsWith("<oA>1D<oA>customData", text);
         var loaded = SaveState.AbstractPhysicalObjectFromString(game.world, text) as AbstractSpear;
         loaded.RealizeInRoom();
         var spear = Assert.IsType<DarkSpear>(loaded.realizedObject);

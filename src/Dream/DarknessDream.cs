@@ -338,6 +338,7 @@ namespace Darkness.Dream
                 DataPearl.AbstractDataPearl abstractDataPearl = new DataPearl.AbstractDataPearl(game.world, AbstractPhysicalObject.AbstractObjectType.DataPearl, null,
                     focusPlayer.abstractCreature.pos, game.GetNewID(), focusPlayer.abstractCreature.pos.room, 0, null,
                     DataPearl.AbstractDataPearl.DataPearlType.Misc);
+                focusPlayer.room.abstractRoom.AddEntity(abstractDataPearl);
                 abstractDataPearl.RealizeInRoom();
                 focusPlayer.SlugcatGrab(abstractDataPearl.realizedObject, 0);
                 pearl = abstractDataPearl.realizedObject as DataPearl;

@@ -217,12 +217,10 @@ namespace Darkness.Hooks
         private static void RoomCamera_ApplyPalette(On.RoomCamera.orig_ApplyPalette orig, global::RoomCamera self)
         {
             orig(self);
-            // In arena this casts every player's creature and reads its name without a null check,
-            // so all players must be realized here.
             if ((self.game.IsStorySession && self.followAbstractCreature?.realizedCreature is Player player
                 && player.slugcatStats.name == Plugin.Dark) ||
                 (self.game.IsArenaSession && self.game.Players.Any(i =>
-                    (i.realizedCreature as Player).slugcatStats.name == Plugin.Dark))
+                    (i.realizedCreature as Player)?.slugcatStats.name == Plugin.Dark))
                 ) 
                 for (int row = 0; row < 32; row++)
                 {

@@ -91,10 +91,11 @@ internal static class SpearHook
         try
         {
             ILCursor c = new(il);
-            // Inserts just before the needle store. Local 0 is taken as the split save text, local
-            // 5 as the object, and local 6 as the next field index. The match and these local
-            // slots depend on the game's IL layout, and a mismatch is only logged.
-            c.GotoNext(MoveType.AfterLabel,
+            // Inserts just after the needle store and the next field index being set. Local 0 is
+            // taken as the split save text, local 5 as the object, and local 6 as the next field
+            // index. The match and these local slots depend on the game's IL layout, and a
+            // mismatch is only logged.
+            c.GotoNext(MoveType.After,
                 i => i.MatchStfld<AbstractSpear>("needle"),
                 i => i.MatchLdcI4(9),
                 i => i.MatchStloc(6)
@@ -106,8 +107,8 @@ internal static class SpearHook
             {
                 if (apo is AbstractSpear spear)
                 {
-                    // Every field from the index on that contains "D" is checked, and the last one
-                    // seen wins. Only the exact value "1D" marks a spear dark.
+                    // The first field from the index on that contains "D" is the flag, written
+                    // before any custom data. Only the exact value "1D" marks a spear dark.
                     for (int i = index; i < text.Length; i++)
                     {
                         // The flag is set only if the constructor hooks have already added an
@@ -115,12 +116,13 @@ internal static class SpearHook
                         if (text[i].Contains("D") && datas.TryGetValue(spear, out var data))
                         {
                             data.isDark = (text[i] == "1D");
+                            break;
                         }
                     }
                 }
                 return apo;
             });
-            // Stores the object back into local 5, so the stack holds what the needle store needs.
+            // Stores the object back into local 5, leaving the stack as it was.
             c.Emit(OpCodes.Stloc_S, (byte)5);
         }
         catch(Exception e)
