@@ -385,7 +385,6 @@ namespace Darkness.Dream
                 pup.ID.altSeed = -10;
                 focusPlayer.room.abstractRoom.AddEntity(pup);
                 pup.RealizeInRoom();
-                Player p = pup.realizedCreature as Player;
                 dreamInit = true;
                 focusPlayer.standing = true;
                 focusPlayer.room.lockedShortcuts.Add(new IntVector2(15, 3));
@@ -425,11 +424,10 @@ namespace Darkness.Dream
                 case 3:
                     focusPlayer = SpawnPlayerInRoom("SB_D03", new IntVector2(182, 18), SlugcatStats.Name.Red).realizedCreature as Player;
                     focusPlayer.controller = new DreamController3(this);
-                    AbstractCreature pup = null;
                     // In dream 3 a second pup is spawned and becomes the focus, with the camera
                     // following it; the first Red character keeps DreamController3 and acts as a
                     // scripted figure.
-                    pup = new AbstractCreature(game.world, StaticWorld.GetCreatureTemplate("Slugcat"), null, new WorldCoordinate(game.world.GetAbstractRoom("SB_D03").index, 184, 18, -1), new EntityID(-1, 0));
+                    AbstractCreature pup = new AbstractCreature(game.world, StaticWorld.GetCreatureTemplate("Slugcat"), null, new WorldCoordinate(game.world.GetAbstractRoom("SB_D03").index, 184, 18, -1), new EntityID(-1, 0));
                     game.cameras[0].followAbstractCreature = pup;
                     pup.state = new PlayerState(pup, 0, SlugcatStats.Name.Night, false);
                     (pup.state as PlayerState).isPup = true;
@@ -570,7 +568,7 @@ namespace Darkness.Dream
                 }
                 else if (session.SessionCounter < Start + 2020)
                 {
-                    return new Player.InputPackage(false, Options.ControlSetup.Preset.None, 0, -0, false, false, false, false, false);
+                    return new Player.InputPackage(false, Options.ControlSetup.Preset.None, 0, 0, false, false, false, false, false);
                 }
                 else if (session.SessionCounter < Start + 2160)
                 {
@@ -578,7 +576,7 @@ namespace Darkness.Dream
                 }
                 else if (session.SessionCounter < Start + 2300)
                 {
-                    return new Player.InputPackage(false, Options.ControlSetup.Preset.None, 1, 1, (UnityEngine.Random.value < 0.5) ? true : false, false, false, false, false);
+                    return new Player.InputPackage(false, Options.ControlSetup.Preset.None, 1, 1, UnityEngine.Random.value < 0.5, false, false, false, false);
                 }
                 else
                 {

@@ -126,7 +126,7 @@ namespace Darkness.Hooks
             private HashSet<string> canUse = new() { "FlatLight", "FlareBomb" };
             private HashSet<string> replace = new()
                 { "CicadaWing", "CoralCircuit", 
-                    "DeadCoralCircuit", "DeadCoralCircuit",
+                    "DeadCoralCircuit",
                     "Decal", "JaggedCircle", 
                     "EelFin", "EelBody"
                 };
@@ -303,11 +303,11 @@ namespace Darkness.Hooks
             if (self.light != null && self.room.game.cameras[0].followAbstractCreature?.realizedCreature is Player player && player.slugcatStats.name == Plugin.Dark &&
                 self.room.game.session is not Dream.DarknessDreamSession)
             {
-                self.light.setPos = new Vector2?(self.firstChunk.pos + self.firstChunk.vel);
+                self.light.setPos = self.firstChunk.pos + self.firstChunk.vel;
                 self.light.setAlpha = 0f;
                 // The radius formula is applied and then divided by 20. For example, a flashRad of
                 // 100 with the other term smaller gives 5. Alpha is 0 regardless.
-                self.light.setRad = new float?(Mathf.Max(self.flashRad, ((self.mode == Weapon.Mode.Thrown) ? Mathf.Lerp(60f, 290f, UnityEngine.Random.value) : 60f) * 1f + self.LightIntensity * 10f) / 20f);
+                self.light.setRad = Mathf.Max(self.flashRad, ((self.mode == Weapon.Mode.Thrown) ? Mathf.Lerp(60f, 290f, UnityEngine.Random.value) : 60f) + self.LightIntensity * 10f) / 20f;
 
             }
         }
@@ -342,11 +342,11 @@ namespace Darkness.Hooks
             if (self.lightSource != null &&
                 self.mouse?.room?.game?.cameras[0]?.followAbstractCreature?.realizedCreature is Player player && player.slugcatStats.name == Plugin.Dark)
             {
-                self.lightSource.setRad = new float?(0f);
+                self.lightSource.setRad = 0f;
                 // Moves the colour halfway to black each frame, so it converges geometrically
                 // toward black.
                 self.lightSource.color = Color.Lerp(self.lightSource.color, Color.black, 0.5f);
-                self.lightSource.setAlpha = new float?(0f);
+                self.lightSource.setAlpha = 0f;
             }
         }
 
@@ -358,8 +358,8 @@ namespace Darkness.Hooks
             if (self.lightSource != null && 
                 self.room.game.cameras[0].followAbstractCreature?.realizedCreature is Player player && player.slugcatStats.name == Plugin.Dark)
             {
-                self.lightSource.setRad = new float?(0f);
-                self.lightSource.setAlpha = new float?(0f);
+                self.lightSource.setRad = 0f;
+                self.lightSource.setAlpha = 0f;
                 // A fixed orange-red halved toward black, giving (0.5, 0.1, 0).
                 self.lightSource.color = Color.Lerp(new Color(1f, 0.2f, 0f), Color.black, 0.5f);
             }

@@ -23,7 +23,7 @@ namespace Darkness.Hooks
                 var type = System.Type.GetType("EmeraldsTweaksRemix.WorldTweaks,EmeraldsTweaksRemix", true);
                 // A detour on the other mod's hook method. Its original is passed in as modFunc,
                 // so the fixer chooses whether that method runs at all.
-                var hook = new Hook(type.GetMethod("RainCycleConstructorHook", BindingFlags.Static | BindingFlags.Public),
+                new Hook(type.GetMethod("RainCycleConstructorHook", BindingFlags.Static | BindingFlags.Public),
                     typeof(EmeraldsRemixFixer).GetMethod("EmeraldsRemix_RainCycle_Fixer", BindingFlags.Static | BindingFlags.Public));
             }
 
@@ -44,7 +44,7 @@ namespace Darkness.Hooks
             public static void Fix()
             {
                 var type = System.Type.GetType("UnshackledCoop.UnshackledCoop,UnshackledCoop", true);
-                var hook = new ILHook(type.GetMethod("Player_slugcatStats_get", BindingFlags.Static | BindingFlags.Public),
+                new ILHook(type.GetMethod("Player_slugcatStats_get", BindingFlags.Static | BindingFlags.Public),
                     il =>
                     {
                         try

@@ -58,7 +58,7 @@ namespace Darkness.Hooks
 
             // Detours the KarmaCap getter so dream sessions can override the cap; the hook is kept
             // active by being constructed.
-            Hook hook = new Hook(
+            new Hook(
                 typeof(Player).GetProperty("KarmaCap", BindingFlags.Public | BindingFlags.Instance).GetGetMethod(),
                 typeof(SessionHooks).GetMethod("Player_KarmaCap_get", BindingFlags.Public | BindingFlags.Static)
             );
@@ -351,7 +351,7 @@ namespace Darkness.Hooks
         private static void StoryGameSession_ctor(On.StoryGameSession.orig_ctor orig, StoryGameSession self, SlugcatStats.Name saveStateNumber, global::RainWorldGame game)
         {
             orig(self, saveStateNumber, game);
-            if (((GameSession)self).characterStats.name == Plugin.Dark)
+            if (self.characterStats.name == Plugin.Dark)
             {
                 // The CC and UW echoes start as already met, and an initial cap of 4 is raised to
                 // 7.
