@@ -158,12 +158,12 @@ namespace Darkness.Dream
             // connections.
             if (!dreamInit && focusPlayer?.room != null && focusPlayer.room.fullyLoaded && focusPlayer.room.ReadyForPlayer && !focusPlayer.inShortcut)
             {
-                int i = game.world.GetAbstractRoom("SB_A12").index;
-                sc = new AbstractCreature(game.world, StaticWorld.GetCreatureTemplate(CreatureTemplate.Type.Scavenger), null, new WorldCoordinate(i, 13, 7, -1), game.GetNewID());
+                int roomIndex = game.world.GetAbstractRoom("SB_A12").index;
+                sc = new AbstractCreature(game.world, StaticWorld.GetCreatureTemplate(CreatureTemplate.Type.Scavenger), null, new WorldCoordinate(roomIndex, 13, 7, -1), game.GetNewID());
                 focusPlayer.room.abstractRoom.AddEntity(sc);
                 sc.RealizeInRoom();
-                lizard = new AbstractCreature(game.world, StaticWorld.GetCreatureTemplate(CreatureTemplate.Type.BlackLizard), null, new WorldCoordinate(i, 37, 8, -1), game.GetNewID());
-                game.world.GetAbstractRoom(i).AddEntity(lizard);
+                lizard = new AbstractCreature(game.world, StaticWorld.GetCreatureTemplate(CreatureTemplate.Type.BlackLizard), null, new WorldCoordinate(roomIndex, 37, 8, -1), game.GetNewID());
+                game.world.GetAbstractRoom(roomIndex).AddEntity(lizard);
                 lizard.RealizeInRoom();
                 sc.realizedCreature.LoseAllGrasps();
                 // Index 0 assumes the new scavenger's relationship list was empty, so the added
@@ -412,13 +412,13 @@ namespace Darkness.Dream
                 case 2:
                     focusPlayer = SpawnPlayerInRoom("GW_C11", new IntVector2(11, 17), SlugcatStats.Name.Red).realizedCreature as Player;
                     focusPlayer.controller = new DreamController2(this);
-                    int i2 = game.world.GetAbstractRoom("GW_C11").index;
+                    int scavengerRoom = game.world.GetAbstractRoom("GW_C11").index;
                     // Five scavengers are added only at the abstract level, at tile (64, 2) in
                     // GW_C11.
                     for (int i = 0; i < 5; i++)
                     {
-                        AbstractCreature abstractCreature = new AbstractCreature(game.world, StaticWorld.GetCreatureTemplate(CreatureTemplate.Type.Scavenger), null, new WorldCoordinate(i2, 64, 2, -1), game.GetNewID());
-                        game.world.GetAbstractRoom(i2).AddEntity(abstractCreature);
+                        AbstractCreature abstractCreature = new AbstractCreature(game.world, StaticWorld.GetCreatureTemplate(CreatureTemplate.Type.Scavenger), null, new WorldCoordinate(scavengerRoom, 64, 2, -1), game.GetNewID());
+                        game.world.GetAbstractRoom(scavengerRoom).AddEntity(abstractCreature);
                     }
                     break;
                 case 3:
@@ -444,17 +444,17 @@ namespace Darkness.Dream
                         focusPlayer.room.lockedShortcuts.Add(vector);
                     // Spawn tiles for the three black lizards; there must be at least three, since
                     // the loop reads indices 0 to 2.
-                    IntVector2[] l =
+                    IntVector2[] lizardTiles =
                     {
                         new IntVector2(67,108),
                         new IntVector2(84,100),
                         new IntVector2(98,114)
                     };
-                    int w2 = game.world.GetAbstractRoom("SB_I01").index;
+                    int lizardRoom = game.world.GetAbstractRoom("SB_I01").index;
                     for(int i =0; i < 3; i++)
                     {
-                        AbstractCreature cc = new AbstractCreature(game.world, StaticWorld.GetCreatureTemplate(CreatureTemplate.Type.BlackLizard), null, new WorldCoordinate(w2, l[i].x, l[i].y, -1), game.GetNewID());
-                        game.world.GetAbstractRoom(w2).AddEntity(cc);
+                        AbstractCreature cc = new AbstractCreature(game.world, StaticWorld.GetCreatureTemplate(CreatureTemplate.Type.BlackLizard), null, new WorldCoordinate(lizardRoom, lizardTiles[i].x, lizardTiles[i].y, -1), game.GetNewID());
+                        game.world.GetAbstractRoom(lizardRoom).AddEntity(cc);
                     }
                     break;
                 case 5:

@@ -222,14 +222,14 @@ namespace Darkness.Hooks
                 (self.game.IsArenaSession && self.game.Players.Any(i =>
                     (i.realizedCreature as Player)?.slugcatStats.name == Plugin.Dark))
                 ) 
-                for (int row = 0; row < 32; row++)
+                for (int x = 0; x < 32; x++)
                 {
-                    for (int line = 8; line < 16; line++)
+                    for (int y = 8; y < 16; y++)
                     {
                         // Overwrites the top eight rows with darkPal's two halves blended by
                         // fadeCoord.y; the outer lerp weight is 0, so the existing pixel is
                         // ignored.
-                        self.paletteTexture.SetPixel(row, line - 8, Color.Lerp(Color.Lerp(darkPal.GetPixel(row, line), darkPal.GetPixel(row, line - 8), self.fadeCoord.y), self.paletteTexture.GetPixel(row, line - 8), 0f));
+                        self.paletteTexture.SetPixel(x, y - 8, Color.Lerp(Color.Lerp(darkPal.GetPixel(x, y), darkPal.GetPixel(x, y - 8), self.fadeCoord.y), self.paletteTexture.GetPixel(x, y - 8), 0f));
                     }
                 }
 
